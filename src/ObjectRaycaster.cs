@@ -178,8 +178,6 @@ public class ObjectRaycaster : MonoBehaviour {
     private void BasketBackOnShelf() {
         onBasketBackOnShelf?.Invoke();
         currentBasket.Unselect();
-        // currentBasket stays set until the return tween ends, so for 0.3 s input can still reach
-        // it.
         currentBasket = null;
     }
 

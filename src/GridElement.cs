@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GridElement {
+    public int heightValue;
+    public Vector3 localPosition;
+}
