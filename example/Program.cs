@@ -1,5 +1,4 @@
-// The example host: does the engine's part for the level. It builds the scene in code, runs the frames and plays the
-// presses and button clicks read from standard input.
+// The example host does the engine's part: it builds the level, runs its frames and plays input from standard input.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,12 +10,12 @@ Level.Print();
 string line;
 while ((line = Console.ReadLine()) != null) {
     var numbers = Array.ConvertAll(line.Split(' ', StringSplitOptions.RemoveEmptyEntries),
-        word => float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : float.NaN);
+        word => float.TryParse(word, CultureInfo.InvariantCulture, out var number) ? number : float.NaN);
     if (line.Trim() == "validate") Level.ClickValidate();
     else if (line.Trim() == "remove") Level.ClickRemove();
     else if (numbers.Length > 0 && numbers.Length % 2 == 0 && !Array.Exists(numbers, float.IsNaN)) Level.Press(numbers);
     else {
-        Console.WriteLine($"I don't understand \"{line}\": type x y pairs for a press, validate or remove.");
+        Console.WriteLine($"I don't understand \"{line}\".");
         continue;
     }
 
@@ -34,26 +33,28 @@ public static class Level {
         baskets.Clear();
         sourceBaskets.Clear();
         items.Clear();
-        Make("Main Camera", null, new Vector3(0, 10, 0), new Vector3(90, 0, 0)).AddComponent<Camera>();
-        var game = Make("Game", null, new Vector3());
+        var camera = Make("Main Camera", null, new Vector3(0, 10, 0));
+        camera.transform.localEulerAngles = new Vector3(90, 0, 0);
+        camera.AddComponent<Camera>();
+        var game = Make("Game", null);
         game.AddComponent<GameManager>();
         Serialize(game.AddComponent<UIManager>(), ("level", 1));
         Material transparent = new Material { name = "transparent" }, handles = new Material { name = "handles" };
         Serialize(game.AddComponent<ObjectRaycaster>(), ("basketMask", (LayerMask)(1 << BasketLayer)),
             ("placeableObjectsMask", (LayerMask)(1 << ItemLayer)),
-            ("basketInUseTargetTransform", Make("Basket In Use Target", null, new Vector3()).transform),
+            ("basketInUseTargetTransform", Make("Basket In Use Target", null).transform),
             ("opaquePlasticMaterial", new Material { name = "opaque" }), ("transparentPlasticMaterial", transparent),
             ("basketHandlesMaterial", handles));
 
         foreach (var (name, x) in new[] { ("Basket 1", -4f), ("Basket 2", 4f) }) {
-            var basket = Make(name, null, new Vector3(x, 0, 6), new Vector3(), BasketLayer, new Vector3(3, 2, 3));
+            var basket = Make(name, null, new Vector3(x, 0, 6), BasketLayer, new Vector3(3, 2, 3));
             basket.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
-            Make(name + " Mesh", basket, new Vector3()).AddComponent<MeshRenderer>().materials = new[] { transparent, handles };
+            Make(name + " Mesh", basket).AddComponent<MeshRenderer>().materials = new[] { transparent, handles };
             baskets.Add(Serialize(basket.AddComponent<Basket>(), ("width", 3), ("height", 3), ("size", 1f), ("maxHeight", 2),
-                ("placeableObjectsParent", Make(name + " Items", basket, new Vector3()).transform)));
+                ("placeableObjectsParent", Make(name + " Items", basket).transform)));
         }
 
-        var sources = Make("Placeable Objects Baskets", null, new Vector3());
+        var sources = Make("Placeable Objects Baskets", null);
         Serialize(sources.AddComponent<PlaceableObjectsBasketsParent>(),
             ("placeableObjectsBasketsMask", (LayerMask)(1 << SourceBasketLayer)));
         AddSource(sources, "Source 1", -4, new Vector3Int(1, 1, 1), new Vector3Int(1, 1, 1), new Vector3Int(1, 1, 1));
@@ -95,22 +96,19 @@ public static class Level {
     }
 
     private static void AddSource(GameObject parent, string name, float x, params Vector3Int[] sizes) {
-        var source = Make(name, parent, new Vector3(x, 0, -6), new Vector3(), SourceBasketLayer, new Vector3(4, 1, 2));
-        var holder = Make(name + " Items", source, new Vector3());
+        var source = Make(name, parent, new Vector3(x, 0, -6), SourceBasketLayer, new Vector3(4, 1, 2));
+        var holder = Make(name + " Items", source);
         for (var i = 0; i < sizes.Length; i++)
-            items.Add(Serialize(Make(name + " Item " + (i + 1), holder, new Vector3(i * 1.5f - 1.5f, 0.5f, 0), new Vector3(),
-                ItemLayer, sizes[i]).AddComponent<PlaceableObject>(), ("size", sizes[i])));
-        // Tilted once its children are in, since SetParent keeps their world pose.
-        source.transform.localEulerAngles = new Vector3(-10, 0, 0);
+            items.Add(Serialize(Make(name + " Item " + (i + 1), holder, new Vector3(i * 1.5f - 1.5f, 0.5f, 0), ItemLayer,
+                sizes[i]).AddComponent<PlaceableObject>(), ("size", sizes[i])));
         sourceBaskets.Add(Serialize(source.AddComponent<PlaceableObjectsBasket>(), ("placeableObjectsParent", holder.transform)));
     }
 
-    private static GameObject Make(string name, GameObject parent, Vector3 localPosition, Vector3 localEulerAngles = default,
-        int layer = 0, Vector3? colliderSize = null) {
+    private static GameObject Make(string name, GameObject parent, Vector3 localPosition = default, int layer = 0,
+        Vector3? colliderSize = null) {
         var gameObject = new GameObject(name) { layer = layer };
         gameObject.transform.SetParent(parent?.transform);
         gameObject.transform.localPosition = localPosition;
-        gameObject.transform.localEulerAngles = localEulerAngles;
         if (colliderSize != null) gameObject.AddComponent<BoxCollider>().size = colliderSize.Value;
         return gameObject;
     }

@@ -18,7 +18,6 @@ public class Basket : MonoBehaviour {
         initialPosition = transform.position;
         initialRotation = transform.rotation;
 
-        // Cells are centred on the basket, width along local x and height along local z.
         for (var i = 0; i < width; i++)
             for (var j = 0; j < height; j++)
                 gridElements.Add(new GridElement {

@@ -1,5 +1,4 @@
-// Replacement for the LeanTween tweening library (no registry here serves it), written from its callers: tweens run over
-// frames, driven by a behaviour on a hidden GameObject made on first use.
+// Small replacement for the LeanTween tweening library, which no registry here serves: tweens run over the frames.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine (not Unity): only the members that the scripts and the example host call. Engine.RunFrame
-// and Engine.EndScene are the stand-in's own, in place of the engine's player loop and scene unloading.
+// Stand-in for the Unity engine (not Unity): the members that the scripts and the host call, and Engine's frames.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,12 +27,10 @@ public static class Engine {
         behaviours.Clear();
         colliders.Clear();
         joined = 0;
-        Camera.main = null;
     }
 
     private static void Send(MonoBehaviour behaviour, string message) {
-        behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-            ?.Invoke(behaviour, null);
+        behaviour.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(behaviour, null);
     }
 }
 
@@ -56,11 +53,7 @@ public class GameObject {
         return component;
     }
 
-    public T GetComponent<T>() {
-        foreach (var component in components)
-            if (component is T found) return found;
-        return default;
-    }
+    public T GetComponent<T>() => (T)(object)components.Find(component => component is T);
 }
 
 public class Component {
@@ -279,21 +272,18 @@ public class MeshRenderer : Component {
 }
 
 public struct Color {
-    public float r, g, b, a;
-    public static Color green => new Color { g = 1, a = 1 };
+    public static Color green => new Color();
 }
 
 // The editor's renderer: draws nothing here.
 public static class Gizmos {
     public static Color color;
 
-    public static void DrawWireCube(Vector3 center, Vector3 size) {
-    }
+    public static void DrawWireCube(Vector3 center, Vector3 size) { }
 }
 
 public class HeaderAttribute : Attribute {
-    public HeaderAttribute(string header) {
-    }
+    public HeaderAttribute(string header) { }
 }
 
 public class SerializeField : Attribute {
