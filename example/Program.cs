@@ -50,8 +50,8 @@ public static class Level {
             var basket = Make(name, null, new Vector3(x, 0, 6), BasketLayer, new Vector3(3, 2, 3));
             basket.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
             Make(name + " Mesh", basket).AddComponent<MeshRenderer>().materials = new[] { transparent, handles };
-            baskets.Add(Serialize(basket.AddComponent<Basket>(), ("width", 3), ("height", 3), ("size", 1f), ("maxHeight", 2),
-                ("placeableObjectsParent", Make(name + " Items", basket).transform)));
+            baskets.Add(Serialize(basket.AddComponent<Basket>(), ("width", 3), ("height", 3), ("size", 1f),
+                ("maxHeight", 2), ("placeableObjectsParent", Make(name + " Items", basket).transform)));
         }
 
         var sources = Make("Placeable Objects Baskets", null);
@@ -85,7 +85,8 @@ public static class Level {
     }
 
     public static void Print() {
-        Console.WriteLine("state: " + GameManager.instance.GetGameState() + (UIManager.IsGame() ? "" : ", level complete"));
+        var levelComplete = UIManager.IsGame() ? "" : ", level complete";
+        Console.WriteLine("state: " + GameManager.instance.GetGameState() + levelComplete);
         foreach (var basket in baskets) Console.WriteLine(basket.gameObject.name + " " + basket.transform.position);
         foreach (var item in items)
             Console.WriteLine(item.gameObject.name + (item.IsSet() ? " set " : " unset ") + item.transform.position);
@@ -99,9 +100,10 @@ public static class Level {
         var source = Make(name, parent, new Vector3(x, 0, -6), SourceBasketLayer, new Vector3(4, 1, 2));
         var holder = Make(name + " Items", source);
         for (var i = 0; i < sizes.Length; i++)
-            items.Add(Serialize(Make(name + " Item " + (i + 1), holder, new Vector3(i * 1.5f - 1.5f, 0.5f, 0), ItemLayer,
-                sizes[i]).AddComponent<PlaceableObject>(), ("size", sizes[i])));
-        sourceBaskets.Add(Serialize(source.AddComponent<PlaceableObjectsBasket>(), ("placeableObjectsParent", holder.transform)));
+            items.Add(Serialize(Make(name + " Item " + (i + 1), holder, new Vector3(i * 1.5f - 1.5f, 0.5f, 0),
+                ItemLayer, sizes[i]).AddComponent<PlaceableObject>(), ("size", sizes[i])));
+        var sourceBasket = source.AddComponent<PlaceableObjectsBasket>();
+        sourceBaskets.Add(Serialize(sourceBasket, ("placeableObjectsParent", holder.transform)));
     }
 
     private static GameObject Make(string name, GameObject parent, Vector3 localPosition = default, int layer = 0,

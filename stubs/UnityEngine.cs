@@ -76,7 +76,8 @@ public class Transform : Component {
 
     public Vector3 position {
         get => parent == null ? localPosition : parent.position + parent.rotation * localPosition;
-        set => localPosition = parent == null ? value : Quaternion.Inverse(parent.rotation) * (value + parent.position * -1);
+        set => localPosition =
+            parent == null ? value : Quaternion.Inverse(parent.rotation) * (value + parent.position * -1);
     }
 
     public Quaternion rotation {
@@ -144,7 +145,8 @@ public struct Quaternion {
     // Degrees, applied z, then x, then y, as the engine does.
     public Vector3 eulerAngles {
         get {
-            Vector3 forward = this * new Vector3(0, 0, 1), up = this * new Vector3(0, 1, 0), right = this * new Vector3(1, 0, 0);
+            Vector3 forward = this * new Vector3(0, 0, 1), up = this * new Vector3(0, 1, 0),
+                right = this * new Vector3(1, 0, 0);
             return new Vector3(MathF.Asin(Math.Clamp(-forward.y, -1, 1)), MathF.Atan2(forward.x, forward.z),
                 MathF.Atan2(right.y, up.y)) * (180 / MathF.PI);
         }
