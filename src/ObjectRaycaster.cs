@@ -146,9 +146,9 @@ public class ObjectRaycaster : MonoBehaviour {
         var duration = 0.3f;
         // Any tween still running on the basket is cancelled so it can't pull against this move.
         LeanTween.cancel(currentBasket.gameObject);
-        LeanTween.move(currentBasket.transform.gameObject, basketInUseTargetTransform.position, duration);
+        LeanTween.move(currentBasket.gameObject, basketInUseTargetTransform.position, duration);
         // Only the rotate tween has the callback; both tweens share the same duration.
-        LeanTween.rotate(currentBasket.transform.gameObject, basketInUseTargetTransform.localEulerAngles, duration)
+        LeanTween.rotate(currentBasket.gameObject, basketInUseTargetTransform.localEulerAngles, duration)
             .setOnComplete(BasketReadyForFilling);
 
         onBasketStartedMoving?.Invoke();
@@ -168,8 +168,8 @@ public class ObjectRaycaster : MonoBehaviour {
             new[] { transparentPlasticMaterial, basketHandlesMaterial };
         Debug.Log("Basket mat set to transparent");
         LeanTween.cancel(currentBasket.gameObject);
-        LeanTween.move(currentBasket.transform.gameObject, currentBasket.GetInitialPosition(), duration);
-        LeanTween.rotate(currentBasket.transform.gameObject, currentBasket.GetInitialRotation().eulerAngles, duration)
+        LeanTween.move(currentBasket.gameObject, currentBasket.GetInitialPosition(), duration);
+        LeanTween.rotate(currentBasket.gameObject, currentBasket.GetInitialRotation().eulerAngles, duration)
             .setOnComplete(BasketBackOnShelf);
 
         onBasketStartedMoving?.Invoke();
