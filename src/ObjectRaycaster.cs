@@ -213,9 +213,7 @@ public class ObjectRaycaster : MonoBehaviour {
         Physics.Raycast(mainCamera.ScreenPointToRay(Input.mousePosition), out hit, 100f, basketMask);
         if (hit.collider == null) return;
 
-        var hitPoint = hit.point;
-
-        var closestGridElement = currentBasket.GetClosestGridElement(hitPoint);
+        var closestGridElement = currentBasket.GetClosestGridElement(hit.point);
         if (usedGridElements.Contains(closestGridElement)) return;
 
         // With the cell at height 2, an item of height 1 and a max of 3, the sum 3 is allowed;
@@ -233,9 +231,8 @@ public class ObjectRaycaster : MonoBehaviour {
             closestGridElement.localPosition.z - placeableObject.GetSize().z / 2f < -basketHeight / 2f ||
             closestGridElement.localPosition.z + placeableObject.GetSize().z / 2f > basketHeight / 2f) return;
 
-        var heightValue = closestGridElement.heightValue;
         var placingPoint = currentBasket.GetGridElementWorldPosition(closestGridElement);
-        placingPoint += currentBasket.transform.up * heightValue;
+        placingPoint += currentBasket.transform.up * closestGridElement.heightValue;
 
         // Half extents of 0.49 instead of 0.5 keep items resting flush against neighbours from
         // counting as overlaps. A single collider is tolerated; any second one refuses the
