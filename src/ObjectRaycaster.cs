@@ -154,7 +154,7 @@ public class ObjectRaycaster : MonoBehaviour {
         onBasketStartedMoving?.Invoke();
     }
 
-    private void SetCurrentBasketBackOnShelf(int none) {
+    private void SetCurrentBasketBackOnShelf(int level) {
         SetCurrentBasketBackOnShelf();
     }
 
